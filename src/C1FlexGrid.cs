@@ -18,12 +18,11 @@ namespace C1.Win.C1FlexGrid
         /// <summary>Determines whether the default action for this event will be performed.</summary>
         public bool Cancel;       
 		
-        /// <summary>
-        /// Clicks and Delta are never set here and stay 0.
-        /// </summary>
         internal BeforeMouseDownEventArgs(MouseEventArgs e)
 		{
 			Button	= e.Button;
+			Clicks	= e.Clicks;
+			Delta	= e.Delta;
 			X		= e.X;
 			Y		= e.Y;
 			Cancel	= false;
@@ -290,4 +289,11 @@ namespace C1.Win.C1FlexGrid
 	}
 
 	#endregion
+
+	/// <summary>
+	/// The grid control.
+	/// </summary>
+	public class C1FlexGrid : C1FlexGridBase
+	{
+	}
 }

@@ -6,6 +6,7 @@ using System.Data;
 using System.Windows.Forms;
 
 using C1.Win.C1FlexGrid.Util;
+using Styles = C1.Win.C1FlexGrid.Util.Styles;
 
 #endregion
 

@@ -613,12 +613,12 @@ namespace C1.Win.C1FlexGrid
 		{
 			int cmRows = _currencyManager.List.Count;
 			// Scales an external row position onto the list, e.g. 10 of 100 over 1000 records
-			// gives 100. The integer division drops fractions, and a rowCount of zero throws.
+			// gives 100. A rowCount of zero throws.
 			if (rowCount != cmRows)
-				firstVisibleRow *= (cmRows / rowCount); 
-			// The result is clamped to the record count. GridRowIndex returns -1 at that count.
+				firstVisibleRow = (int)((long)firstVisibleRow * cmRows / rowCount); 
+			// The result is clamped to the last record.
 			if (firstVisibleRow >= cmRows)
-				firstVisibleRow = cmRows;
+				firstVisibleRow = cmRows - 1;
 			
 			_view.TopRow = GridRowIndex(firstVisibleRow);
 			int topRow = RecordIndex(_view.TopRow);

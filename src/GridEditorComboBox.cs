@@ -184,6 +184,12 @@ namespace C1.Win.C1FlexGrid
 
 			// get cell style
 			_enumType = null;
+			Type dataType = _view._grid.GetCellDataType(row, col);
+			if(Items.Count == 0 && dataType != null && dataType.IsEnum)
+			{
+				_enumType = dataType;
+				Items.AddRange(Enum.GetNames(dataType));
+			}
             _cellStyle = _view.GetCellStyleDisplay(row, col);
 
 			// set combo properties
@@ -355,12 +361,18 @@ namespace C1.Win.C1FlexGrid
 			e.Handled = AutoSearch(e.KeyChar);
 		}
 		
-		protected override void OnMouseMove(MouseEventArgs e)
+		protected override void OnDropDown(EventArgs e)
 		{
-			base.OnMouseMove(e);
+			base.OnDropDown(e);
+			_wasDown = true;
+		}
+
+		protected override void OnDropDownClosed(EventArgs e)
+		{
+			base.OnDropDownClosed(e);
 			
-			// Any mouse movement over the combo fires CloseUp and commits the edit.
-			OnCloseUp();
+			// closing the dropped list fires CloseUp and commits the edit
+			if (_wasDown) OnCloseUp();
 		}
 
 		protected void OnCloseUp()

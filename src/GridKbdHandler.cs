@@ -290,7 +290,7 @@ namespace C1.Win.C1FlexGrid
 			// ignore keys if we're not autosearching
 			// also ignore control characters
 			Point cur = _view.SelHandler.GetCursor();
-			if (_autoSearch == AutoSearchEnum.None || (key > 0 && key < (char)0x20))
+			if (_autoSearch == AutoSearchEnum.None || (key > 0 && key < (char)0x20 && key != 0x08))
 			{
 				ResetSearch();
 				return false;
@@ -306,7 +306,7 @@ namespace C1.Win.C1FlexGrid
 
 			// backspace deletes last character
 			if (key == 0x08 && _searchBuffer.Length > 0)
-				_searchBuffer = _searchBuffer.Substring(_searchBuffer.Length - 1);
+				_searchBuffer = _searchBuffer.Substring(0, _searchBuffer.Length - 1);
 
 			// add characters to buffer (ignore control keys)
 			if (key >= (char)0x20)

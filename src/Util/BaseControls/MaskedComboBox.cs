@@ -64,9 +64,8 @@ namespace C1.Win.C1FlexGrid.Util.BaseControls
 		#region overrides
 		protected bool IsCombo()
 		{
-			// Always false, so the mask key and text filters in the overrides below are skipped
-			// and input goes straight to the base combo box.
-			return false;
+			// only an editable combo masks its text
+			return DropDownStyle == ComboBoxStyle.DropDown;
 		}
 
 		protected override void OnKeyPress(KeyPressEventArgs e)
