@@ -671,13 +671,16 @@ namespace C1.Win.C1FlexGrid
 				? null : _grid.GetDataDisplay(row, col);
 			Image img = _grid.GetCellImage(row, col);
 			if (OwnerDrawCell == null)
-			{
 				DrawCellBase(g, row, col, s, rc, text, img, DrawCellFlags.All);
-				return;
+			else
+			{
+				OwnerDrawCellEventArgs e = new OwnerDrawCellEventArgs(this, g, row, col, new CellStyle(s), rc, text, img);
+				OwnerDrawCell(this, e);
+				if (!e.Handled) e.DrawCell();
 			}
-			OwnerDrawCellEventArgs e = new OwnerDrawCellEventArgs(this, g, row, col, new CellStyle(s), rc, text, img);
-			OwnerDrawCell(this, e);
-			if (!e.Handled) e.DrawCell();
+			// the cursor cell is not highlighted: it gets a focus frame
+			if (row == Row && col == Col && HasCursor())
+				ControlPaint.DrawFocusRectangle(g, new Rectangle(rc.X, rc.Y, rc.Width - 1, rc.Height - 1));
 		}
 
 		/// <summary>Paints a cell: background, grid lines, check box, image, text, button and sort glyph.</summary>

@@ -91,6 +91,16 @@ namespace C1.Win.C1FlexGrid
 			
 			// Rebinding is skipped unless something changed or a refresh is forced.
 			if (!dataSourceChanged && !dataMemberChanged && !force) return;
+			// get new stuff (a bad member throws here, before anything is changed)
+			CurrencyManager v = null;
+			IBindingList bl = null;
+			// DBNull and a missing BindingContext are treated like no source at all.
+			if (ds != null && _view.BindingContext != null && ds != System.Convert.DBNull)
+			{
+				v = (CurrencyManager)_view.BindingContext[ds, bm.BindingMember];
+				bl = v.List as IBindingList;
+			}
+
 			// The pending cell edit is committed before the old source is detached.
 			if (_view != null) _view.FinishEditing(true);
 			// The Disposed handler moves from the old component to the new one, so disposing the
@@ -101,16 +111,6 @@ namespace C1.Win.C1FlexGrid
 			_bindingMember = bm;
 			if (_dataSource is System.ComponentModel.IComponent)
 				((System.ComponentModel.IComponent)_dataSource).Disposed += new EventHandler(DataSourceDisposed);
-
-			// get new stuff
-			CurrencyManager v = null;
-			IBindingList bl = null;
-			// DBNull and a missing BindingContext are treated like no source at all.
-			if (ds != null && _view.BindingContext != null && ds != System.Convert.DBNull)
-			{
-				v = (CurrencyManager)_view.BindingContext[ds, bm.BindingMember];
-				bl = v.List as IBindingList;
-			}
 
 			// old stuff
 			if (_currencyManager != v || _bindingList != bl)
@@ -226,8 +226,7 @@ namespace C1.Win.C1FlexGrid
 			{
 				// Grid rows map to list records through DataIndex. Errors are reported, and null
 				// is returned.
-				row = RecordIndex(row);	
-				object r = _currencyManager.List[row];
+				object r = _currencyManager.List[RecordIndex(row)];
 				PropertyDescriptor pd = _props[_view.Cols[col].Name];
 				data = pd.GetValue(r);
 			}
@@ -410,6 +409,7 @@ namespace C1.Win.C1FlexGrid
 					// out of step and a Reset rebuilds it.
 					if (rows[rows.Count-1].Index != _currencyManager.Count) goto case ListChangedType.Reset;
 
+					PositionChanged(this, null);
 					fast = true;
 					break;
 				case ListChangedType.ItemDeleted: // delete row

@@ -65,9 +65,11 @@ namespace C1.Win.C1FlexGrid
 				}
 			}
 			
-			// show editor
+			// show editor; a click on the drop-down button drops the list
 			Visible = true;
 			Focus();
+			if(!dblClick)
+				DroppedDown = true;
 
 			// Events stay off during setup so filling the list and text does not fire ChangeEdit.
 			_fireEvents = true;

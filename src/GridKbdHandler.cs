@@ -312,6 +312,13 @@ namespace C1.Win.C1FlexGrid
 			if (key >= (char)0x20)
 				_searchBuffer += key;
 
+			// Backspace left nothing to search for: end the search where the cursor is
+			if (_searchBuffer.Length == 0)
+			{
+				ResetSearch();
+				return true;
+			}
+
 			// search
 			int first = cur.Y;
 			// A one-character buffer starts a new search, so it begins below the cursor and the

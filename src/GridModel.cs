@@ -110,7 +110,13 @@ namespace C1.Win.C1FlexGrid
 
 		internal object GetData(int row, int col)
 		{
-			if (IsBoundCell(row, col)) return _dataSource.GetData(row, col);
+			if (IsBoundCell(row, col))
+			{
+				// lists such as DataTable hand enum values back as numbers
+				object data = _dataSource.GetData(row, col);
+				Type type = GetCellDataType(row, col);
+				return (type != null && type.IsEnum && data != null && !(data is Enum) && !(data is DBNull)) ? Types.Coerce(data, type) : data;
+			}
 			CellInfo ci = GetCell(row, col, false);
 			return ci != null ? ci.Data : null;
 		}

@@ -67,8 +67,6 @@ namespace C1.Win.C1FlexGrid.Util.Styles
 		/// <param name="notify">True to repaint the owning grid.</param>
 		public void SetParent(Style parent, bool notify)
 		{
-			for (Style s = parent; s != null; s = s._parent)
-			{ if (s == this) { throw new ArgumentException("A style cannot inherit from itself.", "parent"); } }
 			_parent = parent;
 			if (notify) { Changed(); }
 		}
