@@ -112,6 +112,7 @@ namespace C1.Win.C1FlexGrid
 
 		internal virtual void MoveInternal(int indexOld, int indexNew, bool toDataSource)
 		{
+			if (indexNew < 0 || indexNew >= _items.Count) throw new ArgumentOutOfRangeException("indexNew");
 			object item = _items[indexOld];
 			_items.RemoveAt(indexOld);
 			_items.Insert(indexNew, item);
