@@ -451,15 +451,15 @@ namespace C1.Win.C1FlexGrid
 
 			// search for items that match all the characters pressed
 			if(_buf.Length > 1 && current > -1)
-				index = this.FindString(_buf, Math.Max(current-1, 0));
+				index = this.FindPrefix(_buf, Math.Max(current-1, 0));
 
 			// if not found, search from the current item
 			if(index < 0 && current > -1 && current < Items.Count-1)
-				index = FindString(_buf, current);
+				index = FindPrefix(_buf, current);
 
 			// if not found, search from the first item
 			if(index < 0)
-				index = FindString(_buf);
+				index = FindPrefix(_buf, 0);
 
 			// if not found, quit
 			if(index < 0)
@@ -472,6 +472,14 @@ namespace C1.Win.C1FlexGrid
 		int FindString(string s)
 		{
 			return FindString(s, 0);
+		}
+		// first item from start whose text begins with s (case-insensitive)
+		int FindPrefix(string s, int start)
+		{
+			for(int i = start; i < Items.Count; i++)
+				if(Items[i].ToString().StartsWith(s, StringComparison.CurrentCultureIgnoreCase))
+					return i;
+			return -1;
 		}
 		int FindString(string s, int start)
 		{
