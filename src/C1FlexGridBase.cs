@@ -85,7 +85,7 @@ namespace C1.Win.C1FlexGrid
 
 		internal void OnAfterEdit(int row, int col)
 		{
-			_rowEdited = true;
+			if (row == Row) _rowEdited = true;
 			Fire(AfterEdit, row, col);
 			Invalidate(row, col);
 		}
@@ -275,6 +275,7 @@ namespace C1.Win.C1FlexGrid
 		/// <summary>Sorts by a range of columns, raising BeforeSort and AfterSort.</summary>
 		public void Sort(SortFlags order, int col1, int col2)
 		{
+			if (!FinishEditing()) return;
 			SortColEventArgs e = new SortColEventArgs(col1, order);
 			if (BeforeSort != null) BeforeSort(this, e);
 			if (e.Cancel) return;

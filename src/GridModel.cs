@@ -65,11 +65,12 @@ namespace C1.Win.C1FlexGrid
 
 		internal void NotifyViews(GridChangedTypeEnum type, int row, int col)
 		{
-			if (!_redraw || _view == null) return;
-			if (type == GridChangedTypeEnum.RepaintCell)
-				_view.Invalidate(row, col);
-			else
+			// the layout follows every change; only painting waits for Redraw
+			if (_view == null) return;
+			if (type == GridChangedTypeEnum.GridChanged)
 				_view.OnGridChanged();
+			else if (_redraw)
+				_view.Invalidate(row, col);
 		}
 
 		internal void ShowSortAt(SortFlags order, int col)
