@@ -71,13 +71,6 @@ namespace C1.Win.C1FlexGrid
 			}
 		}
 
-		/// <summary>Gets or sets the size of rows or columns that have none of their own.</summary>
-		public int DefaultSize
-		{
-			get { return _defaultSize; }
-			set { _defaultSize = value; Changed(); }
-		}
-
 		internal virtual void SetCount(int count, bool toDataSource)
 		{
 			count = Math.Max(0, count);
