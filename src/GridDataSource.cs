@@ -295,8 +295,10 @@ namespace C1.Win.C1FlexGrid
 		internal void InsertAt(int indexNew)
 		{
 			// AddNew appends at the end, so the new last item is then moved to the requested
-			// index.
+			// index. A DataView orders its records itself, so there the record stays where
+			// AddNew puts it.
 			_currencyManager.AddNew();
+			if (_bindingList is DataView) return;
 
 			int ind = _currencyManager.List.Count - 1;
 			Move(ind, indexNew);
@@ -305,6 +307,9 @@ namespace C1.Win.C1FlexGrid
 		{
 			if(indexOld == indexNew)
 				return;
+			// A DataView can't hold a record at a chosen index: the move is refused before the
+			// record is removed.
+			if (_bindingList is DataView) ThrowInvalidAction();
 
 			object val = _currencyManager.List[indexOld];
 			_currencyManager.List.RemoveAt(indexOld);

@@ -85,7 +85,11 @@ namespace C1.Win.C1FlexGrid
 					DragRowColEventArgs de = new DragRowColEventArgs(colDrag ? -1 : from, colDrag ? from : -1, to);
 					_view.OnDragRowCol(de);
 					if (!de.Cancel && de.Position != from && de.Position >= coll.Fixed && de.Position < coll.Count)
-						coll.Move(from, de.Position);
+					{
+						// a refused move (a row of a DataView) is reported, not thrown
+						try { coll.Move(from, de.Position); }
+						catch (Exception x) { _view.OnGridError(de.Row, de.Col, x, true); }
+					}
 				}
 			}
 			else if (_downCol >= 0 && hit && col == _downCol && row < _view.Rows.Fixed)

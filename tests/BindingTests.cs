@@ -167,6 +167,39 @@ namespace C1.Win.C1FlexGrid.Tests
 		}
 
 		[Fact]
+		public void TableRowsInsertButDoNotMove()
+		{
+			using (TestGrid g = new TestGrid(3, 3))
+			{
+				DataTable t = Table(3);
+				g.DataSource = t;
+				g.Rows.Insert(1);
+				Assert.Equal(5, g.Rows.Count);
+				Assert.Equal("n0", g.GetData(1, 1));
+				Assert.Equal(4, g.Row);
+				Cm(g, t).EndCurrentEdit();
+				Assert.Equal(4, t.Rows.Count);
+
+				Exception x = Assert.ThrowsAny<Exception>(delegate { g.Rows.Move(1, 3); });
+				Assert.Equal("Invalid action when bound.", x.Message);
+
+				// a row header drag is refused through the Error event
+				GridErrorEventArgs seen = null;
+				g.Error += delegate(object s, GridErrorEventArgs e) { seen = e; };
+				string[] m = { "OnMouseDown", "OnMouseMove", "OnMouseUp" };
+				for (int i = 0; i < 3; i++)
+				{
+					Rectangle rc = g.GetCellRectDisplay(i == 0 ? 1 : 3, 0);
+					TestGrid.Invoke(g, m[i], new MouseEventArgs(MouseButtons.Left, 1, rc.X + 5, rc.Y + 5, 0));
+				}
+				Assert.Equal(1, seen.Row);
+				Assert.Equal("Invalid action when bound.", seen.Exception.Message);
+				Assert.Equal("n0n1n2", "" + t.Rows[0][0] + t.Rows[1][0] + t.Rows[2][0]);
+				Assert.Equal("n0n1n2", "" + g.GetData(1, 1) + g.GetData(2, 1) + g.GetData(3, 1));
+			}
+		}
+
+		[Fact]
 		public void SortSetsDataViewAndGlyph()
 		{
 			using (TestGrid g = new TestGrid(3, 3))
