@@ -243,6 +243,13 @@ namespace C1.Win.C1FlexGrid
 			row = RecordIndex(row);	
 			object r = _currencyManager.List[row];
 			PropertyDescriptor pd = _props[_view.Cols[col].Name];
+			// BeginEdit opens the record edit before the value is written, so cancelling it
+			// restores the old value; OnLostFocus ends it through EndCurrentEdit.
+			IEditableObject e = r as IEditableObject;
+			if (e != null)
+			{
+				e.BeginEdit();
+			}
 			// A direct set is tried first. On failure the value is coerced to the property type
 			// and set again. A null coercion result is only used when the input itself was null.
 			try
@@ -268,12 +275,6 @@ namespace C1.Win.C1FlexGrid
 
 			if (set)
 			{
-				// BeginEdit opens the record edit that OnLostFocus ends through EndCurrentEdit.
-				IEditableObject e = r as IEditableObject;
-				if (e != null)
-				{
-					e.BeginEdit();
-				}
 				_editing = true;
 			}
 			return set;
@@ -282,11 +283,14 @@ namespace C1.Win.C1FlexGrid
 		{
 			try
 			{
-				// Commit failures are swallowed, and the edit flag is cleared either way.
+				// A commit failure is reported, and the edit flag stays until a commit succeeds.
 				if (_editing) _currencyManager.EndCurrentEdit();
+				_editing = false;
 			}
-			catch{}
-			_editing = false;
+			catch (Exception x)
+			{
+				_view.OnGridError(_view.Row, _view.Col, x, true);
+			}
 		}
 		internal void RemoveAt(int index)
 		{
@@ -609,7 +613,7 @@ namespace C1.Win.C1FlexGrid
 		/// <summary>
 		/// Returns the number of rows that are partially or fully visible in the control.
 		/// </summary>
-		public int GetVisibleRowCount() { return RecordIndex(_view.BottomRow) - RecordIndex(_view.TopRow); }
+		public int GetVisibleRowCount() { return RecordIndex(_view.BottomRow) - RecordIndex(_view.TopRow) + 1; }
 
 		/// <summary>
 		/// Sets the first visible row and the height of the virtual scroll area. The height of the scroll area is independent from the number of rows in the grid. 

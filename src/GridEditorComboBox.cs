@@ -38,11 +38,11 @@ namespace C1.Win.C1FlexGrid
 			// update combo value
             if (_view._grid.GetCellDataMap(row, col) != null)
             {
-                // With a data map, the stored value selects the matching item; otherwise or when
-                // not found, the display text is shown.
+                // With a data map, the stored value selects the item showing its display string;
+                // otherwise or when not found, the display text is shown.
                 object val = _view._grid.GetData(row, col);
                 if (val != null)
-                    this.SelectedIndex = Items.IndexOf(val);
+                    this.SelectedIndex = Items.IndexOf(_view._grid.GetDataDisplay(row, col));
             }
             if (this.SelectedIndex < 0)
             {
@@ -103,7 +103,7 @@ namespace C1.Win.C1FlexGrid
 				if(IsCombo())
 				{
 					int pos = EditPosition(0);
-					if(this.SelectedIndex < 0)
+					if(this.SelectedIndex < 0 && (pos < this.Text.Length || this.Text.Length == 0))
 					{
 						// Writes the typed key into the first edit slot of the masked text,
 						// replacing the character at that spot.
@@ -228,7 +228,7 @@ namespace C1.Win.C1FlexGrid
 			{
 				// Maps the chosen display string back to its key; the first matching key wins.
 				foreach(object key in map.Keys)
-					if(map[key].Equals(s)) 
+					if(map[key].ToString().Equals(s)) 
 						return key;
 			}
 

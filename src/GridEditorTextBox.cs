@@ -84,7 +84,7 @@ namespace C1.Win.C1FlexGrid
                 // ignore the key if there's no valid edit position
                 int off = EditPosition(0);
                 // The key is ignored when the mask has no edit slot within the text.
-                if (off <= this.Text.Length)
+                if (off < this.Text.Length || this.Text.Length == 0)
                 {
                     // Replaces the character at the first edit slot with the typed key, or the key
                     // becomes the whole text when empty.

@@ -141,6 +141,11 @@ namespace C1.Win.C1FlexGrid.Tests
 				Application.DoEvents();
 				Assert.False(drv.IsEdit);
 				Assert.Equal("f", t.Rows[1]["Name"]);
+
+				// the record edit opens before the value is written, so cancelling restores it
+				g.SetData(4, 1, "x");
+				((IEditableObject)t.DefaultView[3]).CancelEdit();
+				Assert.Equal("e", t.Rows[3]["Name"]);
 			}
 		}
 

@@ -102,6 +102,12 @@ namespace C1.Win.C1FlexGrid.Tests
 				g.Editor.Text = "(555) 123-4567";
 				g.EditorKey(Keys.Enter);
 				Assert.Equal("(555) 123-4567", g.GetData(1, 1));
+
+				// a mask without an edit slot ignores the typed key
+				g.Cols[2].EditMask = "--";
+				g.Select(1, 2, true);
+				g.Char('5');
+				Assert.Equal("--", g.Editor.Text);
 			}
 		}
 
@@ -135,13 +141,13 @@ namespace C1.Win.C1FlexGrid.Tests
 				g.ComboCloseUp += delegate { closeUps++; };
 				Hashtable map = new Hashtable();
 				map[1] = "one";
-				map[2] = "two";
+				map[2] = DayOfWeek.Tuesday;
 				g.Cols[1].DataMap = map;
 				g.Cols[2].DataType = typeof(DayOfWeek);
 				g.Key(Keys.F4);
 				ComboBox cb = (ComboBox)g.Editor;
 				TestGrid.Invoke(cb, "OnDropDown", EventArgs.Empty);
-				cb.SelectedIndex = cb.Items.IndexOf("two");
+				cb.SelectedIndex = cb.Items.IndexOf("Tuesday");
 				TestGrid.Invoke(cb, "OnDropDownClosed", EventArgs.Empty);
 				Assert.Null(g.Editor);
 				Assert.Equal(1, closeUps);

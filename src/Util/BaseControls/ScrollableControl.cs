@@ -392,14 +392,18 @@ namespace C1.Win.C1FlexGrid.Util.BaseControls
 			Region rgn = g.Clip;
 
             if (rgn.IsEmpty(g) || rgn.IsInfinite(g)) 
+			{
+				rgn.Dispose();
 				rgn = new Region(base.ClientRectangle);
+			}
 
             rgn.Exclude(rc);
 			g.Clip = rgn;
+			rgn.Dispose();
 		}
 		protected void SetClip(Graphics g, Rectangle rc)
 		{
-			g.Clip = new Region(rc);
+			g.SetClip(rc);
 		}
 
 		/// <summary>
@@ -410,7 +414,7 @@ namespace C1.Win.C1FlexGrid.Util.BaseControls
 		{
 			base.OnMouseDown (e);
 			int tickCur = Environment.TickCount;
-			if (_tickLast > 0)
+			if (_tickLast != -1)
 			{
 				int dt = tickCur - _tickLast;
 				if (dt < SystemInformation.DoubleClickTime)
