@@ -367,7 +367,7 @@ namespace C1.Win.C1FlexGrid
 				return EditorTypeEnum.TextBox;
 			
 			// we always allow cells to have checkboxes, so check this first...
-			if(_view.GetCellCheck(row, col) != 0)
+			if(_view.GetCellCheck(row, col) != CheckEnum.None)
 				return EditorTypeEnum.Checkbox;
 
 			// then check if the cell has a combo list

@@ -120,8 +120,7 @@ namespace C1.Win.C1FlexGrid
             {
                 // A PopEdit box ends a scroll-bar width before the cell's right edge so the button
                 // stays visible.
-                int width = save - rc.X - C1.Util.SystemInformation.VerticalScrollBarWidth;
-                rc.Width = width;
+                rc.Width = save - rc.X - C1.Util.SystemInformation.VerticalScrollBarWidth;
             }
 
             this.Bounds = rc;

@@ -290,14 +290,14 @@ namespace C1.Win.C1FlexGrid
 			// ignore keys if we're not autosearching
 			// also ignore control characters
 			Point cur = _view.SelHandler.GetCursor();
-			if (_autoSearch == AutoSearchEnum.None || (key > 0 && key < (char)0x20 && key != 0x08))
+			if (_autoSearch == AutoSearchEnum.None || (key > 0 && key < 0x20 && key != 0x08))
 			{
 				ResetSearch();
 				return false;
 			}
 
 			// if this is the first character, invalidate cursor
-			if (!IsSearching() && key > (char)0x20)
+			if (!IsSearching() && key > 0x20)
 				ResetSearch();
 
 			// restart timer
@@ -309,7 +309,7 @@ namespace C1.Win.C1FlexGrid
 				_searchBuffer = _searchBuffer.Substring(0, _searchBuffer.Length - 1);
 
 			// add characters to buffer (ignore control keys)
-			if (key >= (char)0x20)
+			if (key >= 0x20)
 				_searchBuffer += key;
 
 			// Backspace left nothing to search for: end the search where the cursor is
@@ -338,7 +338,7 @@ namespace C1.Win.C1FlexGrid
 			}
 			// A space that matches nothing returns false so it can still fall through to
 			// StartEditing; the buffer keeps the space.
-			if (key == (char)0x20)
+			if (key == 0x20)
 				return false;
 
 			// not found: reset buffer

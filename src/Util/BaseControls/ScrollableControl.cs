@@ -123,12 +123,11 @@ namespace C1.Win.C1FlexGrid.Util.BaseControls
 			set
 			{
 				// get rectangles
-				Point pt = value;
 				Rectangle clientRect = ClientRectangle;
 
 				// check values
-				int x = CheckScrollBarValue(-pt.X, _hScrollBar, clientRect.Width, _scrollSize.Width);
-				int y = CheckScrollBarValue(-pt.Y, _vScrollBar, clientRect.Height, _scrollSize.Height);
+				int x = CheckScrollBarValue(-value.X, _hScrollBar, clientRect.Width, _scrollSize.Width);
+				int y = CheckScrollBarValue(-value.Y, _vScrollBar, clientRect.Height, _scrollSize.Height);
 
 				// if they changed, adjust
 				if (_hScrollBar.Value != x || _vScrollBar.Value != y)
@@ -330,10 +329,9 @@ namespace C1.Win.C1FlexGrid.Util.BaseControls
 
 		protected override void OnMouseMove(MouseEventArgs e)
 		{
-			if (e.Button == 0)
+			if (e.Button == MouseButtons.None)
 			{
-				Point pt = new Point(e.X, e.Y);
-				if (!ClientRectangle.Contains(pt.X, pt.Y))
+				if (!ClientRectangle.Contains(e.X, e.Y))
 					return;
 			}
 			base.OnMouseMove (e);
