@@ -260,23 +260,23 @@ namespace C1.Win.C1FlexGrid
         public void DrawCell(DrawCellFlags flags)
         {
             C1.Win.C1FlexGrid.Util.Styles.Style style = _cellStyle._style;
-            bool tmp = false;
+            bool reparented = false;
 
             C1.Win.C1FlexGrid.Util.Styles.Style parent = _view.GetStyleDisplay(this.Row, Col);
-            C1.Win.C1FlexGrid.Util.Styles.Style nparent = style.GetParent();
+            C1.Win.C1FlexGrid.Util.Styles.Style ownParent = style.GetParent();
             // The custom style briefly inherits from the cell's display style so unset attributes
             // match the cell.
-            if (!parent.Equals(style) && !parent.Equals(nparent))
+            if (!parent.Equals(style) && !parent.Equals(ownParent))
             {
-                tmp = true;
+                reparented = true;
                 style.SetParent(parent, false);
             }
             _view.DrawCellBase(Graphics, this.Row, Col, style, Bounds, Text, Image, flags);
             // Drawing here marks the event handled, so the grid does not paint the cell again.
             Handled = true;
             // The style's own parent is restored so later uses of it are unchanged.
-            if (tmp)
-                style.SetParent(nparent, false);
+            if (reparented)
+                style.SetParent(ownParent, false);
         }
 
 

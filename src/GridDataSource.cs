@@ -92,13 +92,13 @@ namespace C1.Win.C1FlexGrid
 			// Rebinding is skipped unless something changed or a refresh is forced.
 			if (!dataSourceChanged && !dataMemberChanged && !force) return;
 			// get new stuff (a bad member throws here, before anything is changed)
-			CurrencyManager v = null;
+			CurrencyManager cm = null;
 			IBindingList bl = null;
 			// DBNull and a missing BindingContext are treated like no source at all.
 			if (ds != null && _view.BindingContext != null && ds != System.Convert.DBNull)
 			{
-				v = (CurrencyManager)_view.BindingContext[ds, bm.BindingMember];
-				bl = v.List as IBindingList;
+				cm = (CurrencyManager)_view.BindingContext[ds, bm.BindingMember];
+				bl = cm.List as IBindingList;
 			}
 
 			// The pending cell edit is committed before the old source is detached.
@@ -113,7 +113,7 @@ namespace C1.Win.C1FlexGrid
 				((System.ComponentModel.IComponent)_dataSource).Disposed += new EventHandler(DataSourceDisposed);
 
 			// old stuff
-			if (_currencyManager != v || _bindingList != bl)
+			if (_currencyManager != cm || _bindingList != bl)
 			{
 				// Handlers are taken off the old manager and list before the new ones are stored,
 				// so old objects stop raising events into this grid.
@@ -123,7 +123,7 @@ namespace C1.Win.C1FlexGrid
 					_currencyManager.PositionChanged -= new EventHandler(PositionChanged);
 					_currencyManager.ItemChanged -= new ItemChangedEventHandler(CurrencyItemChanged);
 				}
-				_currencyManager = v;
+				_currencyManager = cm;
 				_bindingList = bl;
 				if (_currencyManager != null)
 				{
@@ -261,12 +261,12 @@ namespace C1.Win.C1FlexGrid
 
 			if (!set)
 			{
-				object data2 = Types.Coerce(data, pd.PropertyType);
-				if (data2 != null || data == null)
+				object coerced = Types.Coerce(data, pd.PropertyType);
+				if (coerced != null || data == null)
 				{
 					try
 					{
-						_props[_view.Cols[col].Name].SetValue(r, data2);
+						_props[_view.Cols[col].Name].SetValue(r, coerced);
 						set = true;
 					}
 					catch {}

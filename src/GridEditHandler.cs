@@ -53,10 +53,10 @@ namespace C1.Win.C1FlexGrid
 		internal bool StartEditing(int row, int col, char key, bool force)
 		{
 			// check grid.AllowEditing option
-			bool b = _view.CanStartEdit(row, col);
+			bool canEdit = _view.CanStartEdit(row, col);
 			// Force bypasses only the AllowEditing check; cancellation by the StartEdit and
 			// ValidateEdit handlers still applies.
-			if(!force && !b)
+			if(!force && !canEdit)
 				return false;
 
 			// if the mouse is not inside the clicked cell,

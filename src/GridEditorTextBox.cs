@@ -108,19 +108,19 @@ namespace C1.Win.C1FlexGrid
         public void UpdatePosition()
         {
             Rectangle rc = _view.GetCellRectEditor(_row, _col);
-            int save = rc.Right;
+            int right = rc.Right;
 
             // get margin rect
             CellStyle cs = _view.GetCellStyleDisplay(_row, _col);
             rc = cs.GetContentRectangle(rc);
 
             // adjust position when editor is PopEdit
-            EditorTypeEnum editor = _view.EditHandler.GetEditorType(_row, _col);
-            if (editor == EditorTypeEnum.PopEdit)
+            EditorTypeEnum et = _view.EditHandler.GetEditorType(_row, _col);
+            if (et == EditorTypeEnum.PopEdit)
             {
                 // A PopEdit box ends a scroll-bar width before the cell's right edge so the button
                 // stays visible.
-                rc.Width = save - rc.X - C1.Util.SystemInformation.VerticalScrollBarWidth;
+                rc.Width = right - rc.X - C1.Util.SystemInformation.VerticalScrollBarWidth;
             }
 
             this.Bounds = rc;

@@ -17,7 +17,7 @@ namespace C1.Win.C1FlexGrid.Tests
 			return b;
 		}
 
-		static void Px(TestGrid g, Bitmap b, int r, int c, int dx, Color want)
+		static void Pixel(TestGrid g, Bitmap b, int r, int c, int dx, Color want)
 		{
 			Rectangle rc = g.GetCellRectDisplay(r, c);
 			Assert.Equal(want.ToArgb(), b.GetPixel(rc.X + dx, rc.Y + rc.Height / 2).ToArgb());
@@ -85,8 +85,8 @@ namespace C1.Win.C1FlexGrid.Tests
 				g.MoveSelection(MoveCursorEnum.MoveDown, true);
 				g.MoveSelection(MoveCursorEnum.MoveRight, true);
 				Bitmap b = Shot(g);
-				Px(g, b, 2, 2, 30, SystemColors.Highlight);
-				Px(g, b, 1, 1, 30, SystemColors.Window);
+				Pixel(g, b, 2, 2, 30, SystemColors.Highlight);
+				Pixel(g, b, 1, 1, 30, SystemColors.Window);
 				Assert.True(Ink(g, b, 1, 3) > 0);
 				Assert.Equal(0, Ink(g, b, 4, 2));
 			}
@@ -260,9 +260,9 @@ namespace C1.Win.C1FlexGrid.Tests
 				Assert.Contains("ab", log);
 				Assert.Contains("HTrue", log);
 				Assert.True(Ink(g, b, 1, 2) > 2 * Ink(g, b, 1, 1));
-				Px(g, b, 2, 1, 6, Color.Lime);
-				Px(g, b, 2, 2, 30, Color.Red);
-				Px(g, b, 3, 1, 30, Color.Blue);
+				Pixel(g, b, 2, 1, 6, Color.Lime);
+				Pixel(g, b, 2, 2, 30, Color.Red);
+				Pixel(g, b, 3, 1, 30, Color.Blue);
 			}
 		}
 

@@ -12,7 +12,7 @@ namespace C1.Win.C1FlexGrid.Tests
 			Assert.Equal(row + "," + col, g.Row + "," + g.Col);
 		}
 
-		static void K(TestGrid g, Keys key, int row, int col)
+		static void Press(TestGrid g, Keys key, int row, int col)
 		{
 			g.Key(key);
 			At(g, row, col);
@@ -57,27 +57,27 @@ namespace C1.Win.C1FlexGrid.Tests
 		{
 			using (TestGrid g = new TestGrid(30, 6))
 			{
-				K(g, Keys.Up, 1, 1);
-				K(g, Keys.Left, 1, 1);
-				K(g, Keys.Down, 2, 1);
-				K(g, Keys.Right, 2, 2);
-				K(g, Keys.Down | Keys.Control, 29, 2);
-				K(g, Keys.Down, 29, 2);
-				K(g, Keys.Right | Keys.Control, 29, 5);
-				K(g, Keys.Right, 29, 5);
-				K(g, Keys.Up | Keys.Control, 1, 5);
-				K(g, Keys.Left | Keys.Control, 1, 1);
-				K(g, Keys.End, 1, 5);
-				K(g, Keys.Home, 1, 1);
-				K(g, Keys.End | Keys.Control, 29, 1);
-				K(g, Keys.Home | Keys.Control, 1, 1);
+				Press(g, Keys.Up, 1, 1);
+				Press(g, Keys.Left, 1, 1);
+				Press(g, Keys.Down, 2, 1);
+				Press(g, Keys.Right, 2, 2);
+				Press(g, Keys.Down | Keys.Control, 29, 2);
+				Press(g, Keys.Down, 29, 2);
+				Press(g, Keys.Right | Keys.Control, 29, 5);
+				Press(g, Keys.Right, 29, 5);
+				Press(g, Keys.Up | Keys.Control, 1, 5);
+				Press(g, Keys.Left | Keys.Control, 1, 1);
+				Press(g, Keys.End, 1, 5);
+				Press(g, Keys.Home, 1, 1);
+				Press(g, Keys.End | Keys.Control, 29, 1);
+				Press(g, Keys.Home | Keys.Control, 1, 1);
 				int bottom = g.BottomRow;
-				K(g, Keys.PageDown, bottom, 1);
-				K(g, Keys.PageUp, 1, 1);
+				Press(g, Keys.PageDown, bottom, 1);
+				Press(g, Keys.PageUp, 1, 1);
 				g.Key(Keys.Down | Keys.Shift);
-				K(g, Keys.Right | Keys.Shift, 1, 1);
+				Press(g, Keys.Right | Keys.Shift, 1, 1);
 				Assert.Equal("1,1,2,2", Sel(g));
-				K(g, Keys.Down, 2, 1);
+				Press(g, Keys.Down, 2, 1);
 				Assert.Equal("2,1,2,1", Sel(g));
 			}
 		}
@@ -91,11 +91,11 @@ namespace C1.Win.C1FlexGrid.Tests
 				g.KeyActionTab = KeyActionEnum.MoveAcross;
 				Assert.True(Input(g, Keys.Tab));
 				g.Select(1, 3, true);
-				K(g, Keys.Tab, 2, 1);
-				K(g, Keys.Tab | Keys.Shift, 1, 3);
+				Press(g, Keys.Tab, 2, 1);
+				Press(g, Keys.Tab | Keys.Shift, 1, 3);
 				g.KeyActionTab = KeyActionEnum.MoveDown;
-				K(g, Keys.Tab, 2, 3);
-				K(g, Keys.Tab | Keys.Shift, 1, 3);
+				Press(g, Keys.Tab, 2, 3);
+				Press(g, Keys.Tab | Keys.Shift, 1, 3);
 				g.AllowEditing = false;
 				Enter(g, 2, 3);
 				g.KeyActionEnter = KeyActionEnum.MoveAcross;
@@ -119,8 +119,8 @@ namespace C1.Win.C1FlexGrid.Tests
 				At(g, 2, 1);
 				g.Char('E');
 				At(g, 4, 1);
-				K(g, Keys.Down, 6, 1);
-				K(g, Keys.Down, 4, 1);
+				Press(g, Keys.Down, 6, 1);
+				Press(g, Keys.Down, 4, 1);
 				g.Char((char)27);
 				Assert.Equal("", Buf(g));
 				g.AutoSearch = AutoSearchEnum.FromTop;
